@@ -1,6 +1,4 @@
 using Jalrano;
-using Jalrano.Common;
-using Jalrano.Extention;
 using EvneZa.Core.Service;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Configuration;
@@ -12,7 +10,8 @@ namespace EvneZa.AdminApplication
     {
         public void ConfigureServices(IServiceCollection services, IConfiguration configuration)
         {
-
+            services.AddMemoryCache();
+            services.AddSingleton<JalranoCacheService>();
         }
     }
 }

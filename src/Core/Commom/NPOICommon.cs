@@ -116,7 +116,7 @@ namespace EvneZa.Core.Commom
                 sheetName = config.SheetName;
             }
 
-            Dictionary<string, string> keys = new Dictionary<string, string>();
+            Dictionary<string, int> keys = new Dictionary<string, int>();
             //配置表格模式
             ISheet sheet = wb.CreateSheet(sheetName);
             IRow headerRow = sheet.CreateRow(0);
@@ -127,7 +127,7 @@ namespace EvneZa.Core.Commom
             }
             //有数据,设置表头
             PropertyInfo[] properties = bar.GetType().GetProperties();
-            int num = 0;
+            int num = keycontent.Count;
             for (int i = 0; i < properties.Length; i++)
             {
                 string name;
@@ -136,14 +136,17 @@ namespace EvneZa.Core.Commom
                 if (!string.IsNullOrEmpty(name))
                 {
                     headerRow.CreateCell(index1).SetCellValue(name);
-                    num++;
-                    keys.Add(properties[i].Name, name);
+                    keys.Add(properties[i].Name, index1);
                 }
                 else if (hidden)
                 {
+                    //Keys中没有的属性排在其后
+                    if (index1 < 0)
+                    {
+                        index1 = num++;
+                    }
                     headerRow.CreateCell(index1).SetCellValue(properties[i].Name);
-                    num++;
-                    keys.Add(properties[i].Name, properties[i].Name);
+                    keys.Add(properties[i].Name, index1);
                 }
             }
 
@@ -152,15 +155,13 @@ namespace EvneZa.Core.Commom
             foreach (object item in data)
             {
                 IRow dataRow = sheet.CreateRow(rowIndex++);
-                num = 0;
-                foreach (KeyValuePair<string, string> itemdic in keys)
+                foreach (KeyValuePair<string, int> itemdic in keys)
                 {
                     PropertyInfo property = properties.FirstOrDefault(t => t.Name == itemdic.Key);
                     if (property != null)
                     {
                         var itemValue = property.GetValue(item);
-                        dataRow.CreateCell(num).SetCellValue(itemValue != null ? itemValue.ToString() : "");
-                        num++;
+                        dataRow.CreateCell(itemdic.Value).SetCellValue(itemValue != null ? itemValue.ToString() : "");
                     }
                 }
             }
@@ -229,6 +230,7 @@ namespace EvneZa.Core.Commom
             IRow headerRow = sheet.CreateRow(0);
 
             PropertyInfo[] properties = obj[0].GetType().GetProperties();
+            List<string> columns = dic.Keys.ToList();
             for (int j = 0; j < properties.Length; j++)
             {
                 string name;
@@ -236,6 +238,13 @@ namespace EvneZa.Core.Commom
                 if (!string.IsNullOrEmpty(name) | ihidden)
                 {
                     int index1 = GetIndex(dic, properties[j].Name);
+                    //dic中没有的属性排在其后
+                    if (index1 < 0)
+                    {
+                        index1 = columns.Count;
+                        name = properties[j].Name;
+                        columns.Add(name);
+                    }
                     headerRow.CreateCell(index1).SetCellValue(name);
                 }
             }
@@ -245,9 +254,9 @@ namespace EvneZa.Core.Commom
             {
                 IRow dataRow = sheet.CreateRow(rowIndex++);
                 var index = 0;
-                foreach (KeyValuePair<string, string> itemdic in dic)
+                foreach (string column in columns)
                 {
-                    object value1 = properties.FirstOrDefault(t => t.Name == itemdic.Key).GetValue(item);
+                    object value1 = properties.FirstOrDefault(t => t.Name == column).GetValue(item);
                     dataRow.CreateCell(index).SetCellValue(value1 != null ? value1.ToString() : "");
                     index++;
                 }
@@ -310,8 +319,13 @@ namespace EvneZa.Core.Commom
                     PropertyInfo prop = typeof(T).GetProperty(key);
                     if (prop != null && dataRow[value] != DBNull.Value)
                     {
-                        object convertedValue = Convert.ChangeType(dataRow[value], prop.PropertyType);
-                        prop.SetValue(entity, convertedValue);
+                        //可空类型转换为其基础类型,空单元格保持null
+                        Type type = Nullable.GetUnderlyingType(prop.PropertyType);
+                        if (type == null || dataRow[value].ToString() != string.Empty)
+                        {
+                            object convertedValue = Convert.ChangeType(dataRow[value], type ?? prop.PropertyType);
+                            prop.SetValue(entity, convertedValue);
+                        }
                     }
                 }
                 entitys.Add(entity);
@@ -353,7 +367,7 @@ namespace EvneZa.Core.Commom
             {
                 if (item.Value.ToLower() == true.ToString().ToLower())
                 {
-                    var keyValue = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(item.Key);
+                    var keyValue = char.ToUpper(item.Key[0], CultureInfo.CurrentCulture) + item.Key.Substring(1);
                     var isNoParming = headerDic.Keys.FirstOrDefault(t => t == keyValue);
                     if (isNoParming != null)
                     {

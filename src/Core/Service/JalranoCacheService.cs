@@ -1,5 +1,4 @@
 using Jalrano;
-using Jalrano.Service;
 using Microsoft.Extensions.Caching.Memory;
 using System;
 using System.Collections.Generic;

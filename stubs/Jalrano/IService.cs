@@ -1,0 +1,7 @@
+// Stand-in for the Jalrano framework: the marker of a service class.
+namespace Jalrano
+{
+    public interface IService
+    {
+    }
+}
