@@ -15,6 +15,11 @@ namespace EvneZa.Tests
 {
     public class NPOICommonTests
     {
+        private class Counted
+        {
+            public int Gender { get; set; }
+        }
+
         private static List<object> Users()
         {
             return new List<object>
@@ -77,6 +82,9 @@ namespace EvneZa.Tests
             Assert.Equal("bob", cells[2][1]);
             Assert.Equal("2", cells[2][Array.IndexOf(cells[0], "Gender")]);
             Assert.Equal("IT", cells[3][Array.IndexOf(cells[0], "OrganizeName")]);
+            Assert.Equal(typeof(UserModel).GetProperties().Select(p => p.Name), Cells(NPOICommon.Instance.ToWorkbook(Users(), null, true).GetSheetAt(0))[0]);
+            dic.Add("Missing", "缺少");
+            Assert.Equal(new[] { "Bob", "bob", "" }, Cells(NPOICommon.Instance.ToWorkbook(Users(), dic).GetSheetAt(0))[2]);
         }
 
         [Fact]
@@ -87,6 +95,7 @@ namespace EvneZa.Tests
             List<UserModel> users = NPOICommon.Instance.IFormFileToEntitys<UserModel>(File(bytes, "users.xlsx"), dic);
             Assert.Equal(new[] { "alice", "bob", "carol" }, users.Select(u => u.Account));
             Assert.Equal(new int?[] { 1, 2, null }, users.Select(u => u.Gender));
+            Assert.Equal(new[] { 1, 2, 0 }, NPOICommon.Instance.IFormFileToEntitys<Counted>(File(bytes, "users.xlsx"), dic).Select(c => c.Gender));
         }
 
         [Fact]

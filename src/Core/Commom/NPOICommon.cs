@@ -230,6 +230,10 @@ namespace EvneZa.Core.Commom
             IRow headerRow = sheet.CreateRow(0);
 
             PropertyInfo[] properties = obj[0].GetType().GetProperties();
+            if (dic == null)
+            {
+                dic = new Dictionary<string, string>();
+            }
             List<string> columns = dic.Keys.ToList();
             for (int j = 0; j < properties.Length; j++)
             {
@@ -256,7 +260,7 @@ namespace EvneZa.Core.Commom
                 var index = 0;
                 foreach (string column in columns)
                 {
-                    object value1 = properties.FirstOrDefault(t => t.Name == column).GetValue(item);
+                    object value1 = properties.FirstOrDefault(t => t.Name == column)?.GetValue(item);
                     dataRow.CreateCell(index).SetCellValue(value1 != null ? value1.ToString() : "");
                     index++;
                 }
@@ -319,9 +323,9 @@ namespace EvneZa.Core.Commom
                     PropertyInfo prop = typeof(T).GetProperty(key);
                     if (prop != null && dataRow[value] != DBNull.Value)
                     {
-                        //可空类型转换为其基础类型,空单元格保持null
+                        //可空类型转换为其基础类型,非字符串属性的空单元格保持默认值
                         Type type = Nullable.GetUnderlyingType(prop.PropertyType);
-                        if (type == null || dataRow[value].ToString() != string.Empty)
+                        if (prop.PropertyType == typeof(string) || dataRow[value].ToString() != string.Empty)
                         {
                             object convertedValue = Convert.ChangeType(dataRow[value], type ?? prop.PropertyType);
                             prop.SetValue(entity, convertedValue);
@@ -336,7 +340,7 @@ namespace EvneZa.Core.Commom
         public IWorkbook GetWorkbook(IFormFile file)
         {
             ArgumentNullException.ThrowIfNull(file, nameof(file));
-            Stream stream = file.OpenReadStream();
+            using Stream stream = file.OpenReadStream();
             IWorkbook result;
             string text = Path.GetExtension(file.FileName).ToLower();
             if (text == ".xls")
