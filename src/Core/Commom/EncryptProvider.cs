@@ -38,8 +38,7 @@ namespace EvneZa.Core.Commom
         public static string AESEncryptBytes(byte[] toEncryptArray, byte[] key)
         {
             byte[] resultArray = AESProvider.Instance.EncryptBytes(toEncryptArray, key, null);
-            string result = Convert.ToBase64String(resultArray, 0, resultArray.Length);
-            return result;
+            return Convert.ToBase64String(resultArray, 0, resultArray.Length);
         }
 
         public static string AESDecryptBytes(byte[] data, byte[] key)
@@ -81,7 +80,6 @@ namespace EvneZa.Core.Commom
             {
                 using (TripleDES tdsp = TripleDES.Create())
                 {
-                    byte[] inputBytes = data;
                     //必须为24个字符
                     byte[] byteTemp = new byte[24];
                     Array.Copy(Encoding.UTF8.GetBytes(key.PadRight(byteTemp.Length)), byteTemp, byteTemp.Length);
@@ -92,7 +90,7 @@ namespace EvneZa.Core.Commom
                     {
                         try
                         {
-                            cStream.Write(inputBytes, 0, inputBytes.Length);
+                            cStream.Write(data, 0, data.Length);
                             cStream.FlushFinalBlock();
                             return mStream.ToArray();
                         }
@@ -128,10 +126,9 @@ namespace EvneZa.Core.Commom
         /// </summary>
         public static byte[] DESDecrypt(byte[] data, string key)
         {
-            byte[] inData = data;
             byte[] byteTemp = new byte[24];
             Array.Copy(Encoding.UTF8.GetBytes(key.PadRight(byteTemp.Length)), byteTemp, byteTemp.Length);
-            using (MemoryStream msDecrypt = new MemoryStream(inData))
+            using (MemoryStream msDecrypt = new MemoryStream(data))
             {
                 using (TripleDES tdsp = TripleDES.Create())
                 {
@@ -143,11 +140,11 @@ namespace EvneZa.Core.Commom
                         try
                         {
 
-                            byte[] fromEncrypt = new byte[inData.Length];
+                            byte[] fromEncrypt = new byte[data.Length];
                             //Read the data out of the crypto stream.
                             int readLen = 0;
                             int count;
-                            while ((count = csDecrypt.Read(fromEncrypt, readLen, inData.Length - readLen)) > 0)
+                            while ((count = csDecrypt.Read(fromEncrypt, readLen, data.Length - readLen)) > 0)
                             {
                                 readLen += count;
                             }

@@ -52,8 +52,7 @@ namespace EvneZa.Core.Commom
 
         public byte[] ToByte(NPOIConfig config)
         {
-            IWorkbook wbook = null;
-            wbook = ToWorkbook(config);
+            IWorkbook wbook = ToWorkbook(config);
             using MemoryStream stream = new MemoryStream();
             wbook.Write(stream, false);
             return stream.ToArray();
