@@ -238,7 +238,7 @@ namespace EvneZa.Core.Commom
             {
                 string name;
                 dic.TryGetValue(properties[j].Name, out name);
-                if (!string.IsNullOrEmpty(name) | ihidden)
+                if (!string.IsNullOrEmpty(name) || ihidden)
                 {
                     int index1 = GetIndex(dic, properties[j].Name);
                     //dic中没有的属性排在其后
@@ -348,7 +348,7 @@ namespace EvneZa.Core.Commom
             }
             else
             {
-                if (!(text == ".xlsx"))
+                if (text != ".xlsx")
                 {
                     throw new Exception("未知类型");
                 }

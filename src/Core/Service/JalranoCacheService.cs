@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace EvneZa.Core.Service
 {
-    public class JalranoCacheService : Jalrano.IService
+    public class JalranoCacheService : IService
     {
         private readonly IMemoryCache memoryCache;
         public JalranoCacheService(IMemoryCache memoryCache)
