@@ -47,8 +47,8 @@ namespace EvneZa.Core.Commom
             {
                 return null;
             }
-            byte[] toEncryptArray = AESProvider.Instance.DecryptBytes(data, key, null);
-            return Encoding.UTF8.GetString(toEncryptArray);
+            byte[] decryptedArray = AESProvider.Instance.DecryptBytes(data, key, null);
+            return Encoding.UTF8.GetString(decryptedArray);
         }
         #endregion
 

@@ -119,14 +119,14 @@ namespace EvneZa.Core.Commom
             //配置表格模式
             ISheet sheet = wb.CreateSheet(sheetName);
             IRow headerRow = sheet.CreateRow(0);
-            var bar = data[0];
+            var firstItem = data[0];
             if (keycontent == null)
             {
                 keycontent = new Dictionary<string, string>();
             }
             //有数据,设置表头
-            PropertyInfo[] properties = bar.GetType().GetProperties();
-            int num = keycontent.Count;
+            PropertyInfo[] properties = firstItem.GetType().GetProperties();
+            int nextColumn = keycontent.Count;
             for (int i = 0; i < properties.Length; i++)
             {
                 string name;
@@ -142,7 +142,7 @@ namespace EvneZa.Core.Commom
                     //Keys中没有的属性排在其后
                     if (index1 < 0)
                     {
-                        index1 = num++;
+                        index1 = nextColumn++;
                     }
                     headerRow.CreateCell(index1).SetCellValue(properties[i].Name);
                     keys.Add(properties[i].Name, index1);
@@ -169,7 +169,7 @@ namespace EvneZa.Core.Commom
             {
                 var index1 = GetIndex(keycontent, merge);
                 var beginval = string.Empty;
-                var num1 = 0;
+                var repeatCount = 0;
                 for (int i = 0; i < data.Count; i++)
                 {
                     if (string.IsNullOrWhiteSpace(beginval))
@@ -180,21 +180,21 @@ namespace EvneZa.Core.Commom
                     var val = sheet.GetRow(i + 1).GetCell(index1).StringCellValue;
                     if (beginval == val)
                     {
-                        num1++;
+                        repeatCount++;
                     }
                     else
                     {
-                        if (num1 > 0)
+                        if (repeatCount > 0)
                         {
-                            sheet.AddMergedRegion(new CellRangeAddress(i - num1, i, index1, index1));
+                            sheet.AddMergedRegion(new CellRangeAddress(i - repeatCount, i, index1, index1));
                         }
-                        num1 = 0;
+                        repeatCount = 0;
                         beginval = val;
                     }
                 }
-                if (num1 > 0)
+                if (repeatCount > 0)
                 {
-                    sheet.AddMergedRegion(new CellRangeAddress(data.Count - num1, data.Count, index1, index1));
+                    sheet.AddMergedRegion(new CellRangeAddress(data.Count - repeatCount, data.Count, index1, index1));
                 }
             }
             return wb;
@@ -259,8 +259,8 @@ namespace EvneZa.Core.Commom
                 var index = 0;
                 foreach (string column in columns)
                 {
-                    object value1 = properties.FirstOrDefault(t => t.Name == column)?.GetValue(item);
-                    dataRow.CreateCell(index).SetCellValue(value1 != null ? value1.ToString() : "");
+                    object value = properties.FirstOrDefault(t => t.Name == column)?.GetValue(item);
+                    dataRow.CreateCell(index).SetCellValue(value != null ? value.ToString() : "");
                     index++;
                 }
             }
@@ -341,14 +341,14 @@ namespace EvneZa.Core.Commom
             ArgumentNullException.ThrowIfNull(file, nameof(file));
             using Stream stream = file.OpenReadStream();
             IWorkbook result;
-            string text = Path.GetExtension(file.FileName).ToLower();
-            if (text == ".xls")
+            string extension = Path.GetExtension(file.FileName).ToLower();
+            if (extension == ".xls")
             {
                 result = new HSSFWorkbook(stream);
             }
             else
             {
-                if (text != ".xlsx")
+                if (extension != ".xlsx")
                 {
                     throw new Exception("未知类型");
                 }
@@ -365,20 +365,20 @@ namespace EvneZa.Core.Commom
         /// <returns></returns>
         public Dictionary<string, string> HashDictionary(Dictionary<string, string> headerDic, Dictionary<string, string> data)
         {
-            var noParming = new Dictionary<string, string>();
+            var selectedHeaders = new Dictionary<string, string>();
             foreach (var item in data)
             {
                 if (item.Value.ToLower() == true.ToString().ToLower())
                 {
                     var keyValue = char.ToUpper(item.Key[0], CultureInfo.CurrentCulture) + item.Key.Substring(1);
-                    var isNoParming = headerDic.Keys.FirstOrDefault(t => t == keyValue);
-                    if (isNoParming != null)
+                    var matchedKey = headerDic.Keys.FirstOrDefault(t => t == keyValue);
+                    if (matchedKey != null)
                     {
-                        noParming.Add(keyValue, headerDic[keyValue]);
+                        selectedHeaders.Add(keyValue, headerDic[keyValue]);
                     }
                 }
             }
-            return noParming;
+            return selectedHeaders;
         }
     }
 }
